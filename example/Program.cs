@@ -1,0 +1,68 @@
+// The start: lays out the demo scene in code, as the scene file would, runs it in the Unity
+// stand-in for a few seconds of frames, exits as the UI's exit button does, and prints what the
+// scene shows. The timeline and the fonts are blank placeholders.
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.UI;
+
+// The beat clock, with a placeholder timeline.
+var musicObject = new GameObject("MusicManager");
+var music = musicObject.AddComponent<MusicManager>().Set("bpm", 120);
+music.timeline = musicObject.AddComponent<PlayableDirector>();
+
+new GameObject("DemosceneManager").AddComponent<DemosceneManager>();
+
+var logObject = new GameObject("LogPanel");
+var logText = logObject.AddComponent<TextMeshProUGUI>();
+var log = logObject.AddComponent<LogPanelController>().Set("display", logText).Set("maxLines", 6);
+
+var warningObject = new GameObject("Warning");
+var warningGroup = warningObject.AddComponent<CanvasGroup>();
+var warningImage = warningObject.AddComponent<Image>();
+var warningText = warningObject.AddComponent<TextMeshProUGUI>();
+warningImage.color = warningText.color = new Color(0.2f, 0.2f, 0.2f);
+warningText.text = "WARNING";
+warningObject.AddComponent<Blinker>().Set("cG", warningGroup).Set("image", warningImage).Set("tm", warningText)
+    .Set("blinkColor", new Color(1f, 0.1f, 0.1f));
+
+var titleObject = new GameObject("Title");
+var title = titleObject.AddComponent<TextMeshProUGUI>();
+title.font = new TMP_FontAsset { name = "Default" };
+titleObject.AddComponent<FontBlinker>().fonts = new List<TMP_FontAsset>
+{
+    new TMP_FontAsset { name = "Mono" }, new TMP_FontAsset { name = "Serif" }, new TMP_FontAsset { name = "Stencil" }
+};
+
+// A scene script writes to the log panel on each beat.
+int beats = 0;
+log.AddLine("COMMAND CENTRE ONLINE");
+music.onBeat += () => log.AddLine($"beat {++beats} at {Time.time:F2}s", new Color(1f, 0.6f, 0f));
+
+const int fps = 60;
+int blinks = 0;
+float lastAlpha = 0f;
+string blinkSeen = "";
+for (int frame = 1; frame <= 6 * fps; frame++)
+{
+    Engine.Frame(1f / fps);
+    if (warningGroup.alpha > lastAlpha)
+    {
+        blinks++;
+        blinkSeen = $"alpha={warningGroup.alpha:F2} image={warningImage.color} text={warningText.color}";
+    }
+    lastAlpha = warningGroup.alpha;
+    if (frame % fps != 0) continue;
+
+    Console.WriteLine($"t={Time.time:F1}s timeline={music.timeline.state} beats={beats} font={title.font.name} " +
+        $"blinks={blinks}, last on its beat frame: {blinkSeen}, now alpha={warningGroup.alpha:F2}");
+    blinks = 0;
+}
+
+Console.WriteLine("Log panel:");
+Console.WriteLine(logText.text);
+
+DemosceneManager.ExitApp();
+Console.WriteLine($"Exit: quit={Engine.hasQuit}, scene destroyed={MusicManager.Instance == null}");
