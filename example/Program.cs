@@ -17,7 +17,8 @@ new GameObject("DemosceneManager").AddComponent<DemosceneManager>();
 
 var logObject = new GameObject("LogPanel");
 var logText = logObject.AddComponent<TextMeshProUGUI>();
-var log = logObject.AddComponent<LogPanelController>().Set("display", logText).Set("maxLines", 6);
+var log = logObject.AddComponent<LogPanelController>().Set("display", logText).Set("maxLines", 6)
+    .Set("newestAtBottom", false);
 
 var warningObject = new GameObject("Warning");
 var warningGroup = warningObject.AddComponent<CanvasGroup>();
@@ -61,7 +62,7 @@ for (int frame = 1; frame <= 6 * fps; frame++)
     blinks = 0;
 }
 
-Console.WriteLine("Log panel:");
+Console.WriteLine("Log panel, newest at top:");
 Console.WriteLine(logText.text);
 
 DemosceneManager.ExitApp();

@@ -63,8 +63,7 @@ public class LogPanelController : MonoBehaviour
             StringBuilder sb = new StringBuilder();
             for (int i = lines.Count - 1; i >= 0; i--)
             {
-                // Unlike the Join branch, this leaves a trailing newline after the last line.
-                sb.AppendLine(lines[i]);
+                sb.Append(lines[i]).Append(i > 0 ? "\n" : "");
             }
             display.text = sb.ToString();
         }

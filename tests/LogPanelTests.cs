@@ -31,4 +31,12 @@ public class LogPanelTests : SceneTest
         panel.AddLine("five");
         Assert.Equal("five", text.text);
     }
+
+    [Fact]
+    public void NewestAtTopIsTheSameTextReversed()
+    {
+        var (panel, text) = Panel(false);
+        foreach (var line in new[] { "one", "two", "three", "four" }) panel.AddLine(line);
+        Assert.Equal("four\nthree\ntwo", text.text);
+    }
 }
