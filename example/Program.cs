@@ -3,6 +3,7 @@
 // scene shows. The timeline and the fonts are blank placeholders.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -37,6 +38,17 @@ titleObject.AddComponent<FontBlinker>().fonts = new List<TMP_FontAsset>
     new TMP_FontAsset { name = "Mono" }, new TMP_FontAsset { name = "Serif" }, new TMP_FontAsset { name = "Stencil" }
 };
 
+// The camera, the spectrum analyser, the wave graphs and both HUD overlays. The spectrum stands for
+// the music the listener hears: energy in the low and mid bins.
+var camera = new GameObject("Main Camera").AddComponent<Camera>();
+var analyser = new GameObject("AudioSpectrumAnalyzer").AddComponent<AudioSpectrumAnalyzer>();
+var graph = new GameObject("GraphRenderer").AddComponent<GraphRenderer>();
+var overlay = new GameObject("NervOverlay").AddComponent<NervOverlay>();
+var overlayA = new GameObject("NervOverlayA").AddComponent<NervOverlayA>();
+var spectrum = new float[1024];
+for (int bin = 1; bin <= 93; bin++) spectrum[bin] = bin <= 6 ? 0.02f : 0.004f;
+AudioListener.spectrum = spectrum;
+
 // A scene script writes to the log panel on each beat.
 int beats = 0;
 log.AddLine("COMMAND CENTRE ONLINE");
@@ -60,10 +72,19 @@ for (int frame = 1; frame <= 6 * fps; frame++)
     Console.WriteLine($"t={Time.time:F1}s timeline={music.timeline.state} beats={beats} font={title.font.name} " +
         $"blinks={blinks}, last on its beat frame: {blinkSeen}, now alpha={warningGroup.alpha:F2}");
     blinks = 0;
+    Console.WriteLine("  bands low/mid/high: smooth " + Bands(analyser.GetBand) + ", raw " + Bands(analyser.GetRaw) +
+        ", peak " + Bands(analyser.GetPeak));
+    Console.WriteLine($"  drawn for {camera.name}: " + string.Join(", ", new UnityEngine.Object[] { graph, overlay, overlayA }.Select(o =>
+        $"{o.GetType().Name} {GL.drawn.Count(s => s.owner == o)} strips/{GL.drawn.Where(s => s.owner == o).Sum(s => s.vertices.Count)} vertices")));
 }
+
+Engine.DrawGizmosSelected(graph.gameObject);
+Console.WriteLine($"GraphRenderer selected in the editor: wire cube {Gizmos.drawn[0].size}");
 
 Console.WriteLine("Log panel, newest at top:");
 Console.WriteLine(logText.text);
 
 DemosceneManager.ExitApp();
 Console.WriteLine($"Exit: quit={Engine.hasQuit}, scene destroyed={MusicManager.Instance == null}");
+
+static string Bands(Func<int, float> band) => $"{band(0):F3}/{band(1):F3}/{band(2):F3}";
