@@ -27,7 +27,7 @@ var warningImage = warningObject.AddComponent<Image>();
 var warningText = warningObject.AddComponent<TextMeshProUGUI>();
 warningImage.color = warningText.color = new Color(0.2f, 0.2f, 0.2f);
 warningText.text = "WARNING";
-warningObject.AddComponent<Blinker>().Set("cG", warningGroup).Set("image", warningImage).Set("tm", warningText)
+var blinker = warningObject.AddComponent<Blinker>().Set("cG", warningGroup).Set("image", warningImage).Set("tm", warningText)
     .Set("blinkColor", new Color(1f, 0.1f, 0.1f));
 
 var titleObject = new GameObject("Title");
@@ -49,6 +49,16 @@ var spectrum = new float[1024];
 for (int bin = 1; bin <= 93; bin++) spectrum[bin] = bin <= 6 ? 0.02f : 0.004f;
 AudioListener.spectrum = spectrum;
 
+// The panic controller, with a placeholder material for the Unlit/Topographic shader and a blank
+// warning-box prefab, and the warning's blinker in its list.
+var boxPrefab = new GameObject("WarningBox");
+boxPrefab.AddComponent<Image>();
+var boxParent = new GameObject("WarningBoxes").transform;
+var topographic = new Material(Shader.Find("Unlit/Topographic"));
+var panic = new GameObject("TopographicPanicController").AddComponent<TopographicPanicController>()
+    .Set("topographicMat", topographic).Set("warningBoxPrefab", boxPrefab).Set("warningBoxParent", boxParent)
+    .Set("blinkers", new List<Blinker> { blinker });
+
 // A scene script writes to the log panel on each beat.
 int beats = 0;
 log.AddLine("COMMAND CENTRE ONLINE");
@@ -58,8 +68,10 @@ const int fps = 60;
 int blinks = 0;
 float lastAlpha = 0f;
 string blinkSeen = "";
-for (int frame = 1; frame <= 6 * fps; frame++)
+const int seconds = 8;
+for (int frame = 1; frame <= seconds * fps; frame++)
 {
+    panic.Panic = (float)frame / (seconds * fps);
     Engine.Frame(1f / fps);
     if (warningGroup.alpha > lastAlpha)
     {
@@ -76,10 +88,16 @@ for (int frame = 1; frame <= 6 * fps; frame++)
         ", peak " + Bands(analyser.GetPeak));
     Console.WriteLine($"  drawn for {camera.name}: " + string.Join(", ", new UnityEngine.Object[] { graph, overlay, overlayA }.Select(o =>
         $"{o.GetType().Name} {GL.drawn.Count(s => s.owner == o)} strips/{GL.drawn.Where(s => s.owner == o).Sum(s => s.vertices.Count)} vertices")));
+    Console.WriteLine($"  panic={panic.Panic:F2} _Top2Power={topographic.GetFloat("_Top2Power"):F2} " +
+        $"_Top3Power={topographic.GetFloat("_Top3Power"):F2} _LineColor={topographic.GetColor("_LineColor")} " +
+        $"_HeightColor={topographic.GetColor("_HeightColor")} _BGColor={topographic.GetColor("_BGColor")} " +
+        $"warning boxes={boxParent.childCount} blinker division={blinker.beatDivision}");
 }
 
 Engine.DrawGizmosSelected(graph.gameObject);
 Console.WriteLine($"GraphRenderer selected in the editor: wire cube {Gizmos.drawn[0].size}");
+Engine.DrawGizmosSelected(panic.gameObject);
+Console.WriteLine($"TopographicPanicController selected in the editor: spawn area cubes {Gizmos.drawn.Count}, size {Gizmos.drawn[0].size}");
 
 Console.WriteLine("Log panel, newest at top:");
 Console.WriteLine(logText.text);

@@ -31,6 +31,7 @@ public class Blinker : MonoBehaviour
     public float offsetRandomization = 0f;
 
     float currentBlinkValue;
+    BeatDivision subscribedDivision;
 
     void Start()
     {
@@ -53,6 +54,7 @@ public class Blinker : MonoBehaviour
     {
         // If MusicManager has not run Awake yet, no subscription is made and this object never
         // blinks until it is re-enabled.
+        subscribedDivision = beatDivision;
         if (MusicManager.Instance == null) return;
 
         switch (beatDivision)
@@ -90,6 +92,10 @@ public class Blinker : MonoBehaviour
 
     void Update()
     {
+        // A beatDivision changed while enabled (as TopographicPanicController does) is followed by
+        // subscribing again.
+        if (beatDivision != subscribedDivision) { OnDisable(); OnEnable(); }
+
         // Decay back to 0
         currentBlinkValue = Mathf.MoveTowards(currentBlinkValue, 0f, decaySpeed * Time.deltaTime);
 
