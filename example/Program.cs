@@ -1,6 +1,7 @@
 // The start: lays out the demo scene in code, as the scene file would, runs it in the Unity
 // stand-in for a few seconds of frames, exits as the UI's exit button does, and prints what the
-// scene shows. The timeline and the fonts are blank placeholders.
+// scene shows. The timeline, the fonts, the topographic material and the warning-box prefab are
+// blank placeholders.
 using System;
 using System.Collections.Generic;
 using System.Linq;

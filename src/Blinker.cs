@@ -53,7 +53,7 @@ public class Blinker : MonoBehaviour
     void OnEnable()
     {
         // If MusicManager has not run Awake yet, no subscription is made and this object never
-        // blinks until it is re-enabled.
+        // blinks until it is re-enabled or its beatDivision changes.
         subscribedDivision = beatDivision;
         if (MusicManager.Instance == null) return;
 

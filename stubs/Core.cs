@@ -37,7 +37,7 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame { }
 
-    public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+    public enum FFTWindow { BlackmanHarris }
 
     public static class AudioListener
     {

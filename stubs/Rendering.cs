@@ -23,9 +23,7 @@ namespace UnityEngine
     {
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         readonly Dictionary<int, Color> colors = new Dictionary<int, Color>();
-        public Shader shader { get; }
-
-        public Material(Shader shader) { this.shader = shader; name = shader.name; }
+        public Material(Shader shader) { name = shader.name; }
 
         public void SetInt(string name, int value) => SetFloat(name, value);
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
@@ -107,9 +105,9 @@ namespace UnityEngine.Rendering
 {
     public struct ScriptableRenderContext { }
 
-    public enum BlendMode { Zero = 0, One = 1, SrcAlpha = 5 }
+    public enum BlendMode { One = 1, SrcAlpha = 5 }
 
-    public enum CullMode { Off = 0, Front = 1, Back = 2 }
+    public enum CullMode { Off = 0 }
 
     public static class RenderPipelineManager
     {
