@@ -13,6 +13,7 @@ public class Blinker : MonoBehaviour
     [SerializeField] Color blinkColor;
 
     Color initColor;
+    Color initImageColor;
 
     [SerializeField] TextMeshProUGUI tm;
 
@@ -39,13 +40,11 @@ public class Blinker : MonoBehaviour
 
         if (image)
         {
-            initColor = image.color;
+            initImageColor = image.color;
         }
 
         if (tm)
         {
-            // If both an Image and a text are set, initColor comes from the text and is used for
-            // both.
             initColor = tm.color;
         }
     }
@@ -118,7 +117,7 @@ public class Blinker : MonoBehaviour
         // Apply to Image (color only)
         if (image)
         {
-            image.color = Color.Lerp(initColor, blinkColor, blink);
+            image.color = Color.Lerp(initImageColor, blinkColor, blink);
         }
     }
 }

@@ -54,6 +54,7 @@ public class GraphRenderer : MonoBehaviour
     [Range(0, 1)] [SerializeField] float globalAlpha = 0.85f;
 
     Material lineMat;
+    int intensityFrame = -1;
 
     void OnEnable()
     {
@@ -183,9 +184,13 @@ public class GraphRenderer : MonoBehaviour
         GL.PushMatrix();
         GL.MultMatrix(transform.localToWorldMatrix);
 
+        // Every camera draws, but the intensity smoothing advances only for the first one each
+        // frame.
+        bool advance = intensityFrame != Time.frameCount;
+        intensityFrame = Time.frameCount;
         foreach (var ch in channels)
         {
-            UpdateChannelIntensity(ch);
+            if (advance) UpdateChannelIntensity(ch);
             DrawChannel(ch, false);
             if (ch.mirror) DrawChannel(ch, true);
         }

@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly Stopwatch sinceStartup = Stopwatch.StartNew();
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
+        public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => (float)sinceStartup.Elapsed.TotalSeconds;
     }
 

@@ -37,6 +37,7 @@ public class BeatTests : SceneTest
         var go = new GameObject("Warning");
         var group = go.AddComponent<CanvasGroup>();
         var image = go.AddComponent<Image>();
+        image.color = new Color(0f, 0f, 1f);
         var text = go.AddComponent<TextMeshProUGUI>();
         text.color = new Color(0f, 0f, 0f);
         var blinker = go.AddComponent<Blinker>().Set("cG", group).Set("image", image).Set("tm", text)
@@ -47,10 +48,10 @@ public class BeatTests : SceneTest
         int frames = 0;
         do Run(1); while (group.alpha == 0f && ++frames < 32);
 
-        // Set to 0.5 by the beat, then one frame of decay; the image starts from the text's colour.
+        // Set to 0.5 by the beat, then one frame of decay; each target starts from its own colour.
         Assert.Equal(0.4375f, group.alpha);
         Assert.Equal((0.4375f, 0f), (text.color.r, text.color.g));
-        Assert.Equal((0.4375f, 0f), (image.color.r, image.color.g));
+        Assert.Equal((0.4375f, 0.5625f), (image.color.r, image.color.b));
 
         Run(7);
         Assert.Equal(0f, group.alpha);
