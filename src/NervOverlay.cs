@@ -173,7 +173,7 @@ public class NervOverlay : MonoBehaviour
         {
             // i+1 over count+1 leaves a gap at both ends. With 7 crosshairs, t runs 1/8..7/8, so
             // no mark sits on the border edge.
-            float t = (float)(i + 1) / (float)(crosshairCount + 1);
+            float t = (float)(i + 1) / (crosshairCount + 1);
             float x = Mathf.Lerp(-halfW, halfW, t);
 
             GL.Color(c);
@@ -208,7 +208,7 @@ public class NervOverlay : MonoBehaviour
         {
             // tickCountVertical must be non-zero, or t becomes NaN. The <= loop draws count+1
             // ticks, including both corners.
-            float t = (float)i / (float)tickCountVertical;
+            float t = (float)i / tickCountVertical;
             float y = Mathf.Lerp(-halfH, halfH, t);
             // Every fifth tick is 1.8 times longer, as a major mark. Index 0 at each end counts as
             // major.
@@ -223,7 +223,7 @@ public class NervOverlay : MonoBehaviour
         // Right edge — ticks stick right
         for (int i = 0; i <= tickCountVertical; i++)
         {
-            float t = (float)i / (float)tickCountVertical;
+            float t = (float)i / tickCountVertical;
             float y = Mathf.Lerp(-halfH, halfH, t);
             float len = (i % 5 == 0) ? tickLength * 1.8f : tickLength;
 
@@ -236,7 +236,7 @@ public class NervOverlay : MonoBehaviour
         // Bottom edge — ticks hang downward
         for (int i = 0; i <= tickCountHorizontal; i++)
         {
-            float t = (float)i / (float)tickCountHorizontal;
+            float t = (float)i / tickCountHorizontal;
             float x = Mathf.Lerp(-halfW, halfW, t);
             float len = (i % 5 == 0) ? tickLength * 1.8f : tickLength;
 
@@ -249,7 +249,7 @@ public class NervOverlay : MonoBehaviour
         // Top edge — ticks point upward
         for (int i = 0; i <= tickCountHorizontal; i++)
         {
-            float t = (float)i / (float)tickCountHorizontal;
+            float t = (float)i / tickCountHorizontal;
             float x = Mathf.Lerp(-halfW, halfW, t);
             float len = (i % 5 == 0) ? tickLength * 1.8f : tickLength;
 
@@ -349,7 +349,7 @@ public class NervOverlay : MonoBehaviour
         float halfH = borderHeight * 0.5f;
 
         // Sawtooth from bottom to top, then resets
-        float y = Mathf.Lerp(-halfH, halfH, (scanPhase - 0f) * 0.5f);
+        float y = Mathf.Lerp(-halfH, halfH, scanPhase * 0.5f);
         // With Lerp's clamping this is not hit in practice. It keeps the line inside the frame if
         // the mapping changes.
         if (y < -halfH || y > halfH) return;

@@ -168,7 +168,7 @@ public class NervOverlayA : MonoBehaviour
         {
             // ring starts at 1, so the smallest ring has radius max/count rather than zero, and
             // the last ring reaches the full max radius.
-            float t = (float)ring / (float)ellipseCount;
+            float t = (float)ring / ellipseCount;
             float rx = ellipseMaxRadiusX * t * pulseScale;
             float ry = ellipseMaxRadiusY * t * pulseScale;
 
@@ -184,7 +184,7 @@ public class NervOverlayA : MonoBehaviour
             // must be non-zero.
             for (int s = 0; s <= ellipseSegments; s++)
             {
-                float angle = (float)s / (float)ellipseSegments * Mathf.PI * 2f;
+                float angle = (float)s / ellipseSegments * Mathf.PI * 2f;
                 float x = Mathf.Cos(angle) * rx;
                 float y = Mathf.Sin(angle) * ry;
                 GL.Vertex3(x, y, 0f);
@@ -215,14 +215,14 @@ public class NervOverlayA : MonoBehaviour
         {
             // A single row or column is centered (t = 0.5), which avoids dividing by zero in
             // count-1.
-            float ty = gridRows == 1 ? 0.5f : (float)row / (float)(gridRows - 1);
+            float ty = gridRows == 1 ? 0.5f : (float)row / (gridRows - 1);
             // Marks are kept to 85% of the half-extent so they sit inside the border and corner
             // brackets.
             float cy = Mathf.Lerp(-halfH * 0.85f, halfH * 0.85f, ty);
 
             for (int col = 0; col < gridCols; col++)
             {
-                float tx = gridCols == 1 ? 0.5f : (float)col / (float)(gridCols - 1);
+                float tx = gridCols == 1 ? 0.5f : (float)col / (gridCols - 1);
                 float cx = Mathf.Lerp(-halfW * 0.85f, halfW * 0.85f, tx);
 
                 // Two small + marks on each side of the center
@@ -413,7 +413,7 @@ public class NervOverlayA : MonoBehaviour
         {
             // bars must stay above 1, or bars-1 is zero. With 8 bars, t steps by 1/7 across the
             // bar width.
-            float t = (float)i / (float)(bars - 1);
+            float t = (float)i / (bars - 1);
             float barX = x + Mathf.Lerp(-scanBarWidth * 0.5f, scanBarWidth * 0.5f, t);
             // Linear falloff: t = 0.5 would give 1, but with 8 bars the two middle lines get about
             // 0.86 and the two edge lines 0.
