@@ -136,15 +136,15 @@ public class TopographicPanicController : MonoBehaviour
         // change the division.
         if (panic > 0.8f)
         {
-            blinkers.ForEach(box => { box.beatDivision = BeatDivision.QuarterBeat; });
-    }
+            blinkers.ForEach(blinker => { blinker.beatDivision = BeatDivision.QuarterBeat; });
+        }
         else if (panic > 0.4f)
         {
-            blinkers.ForEach(box => { box.beatDivision = BeatDivision.HalfBeat; });
+            blinkers.ForEach(blinker => { blinker.beatDivision = BeatDivision.HalfBeat; });
         }
         else
         {
-            blinkers.ForEach(box => { box.beatDivision = BeatDivision.Beat; });
+            blinkers.ForEach(blinker => { blinker.beatDivision = BeatDivision.Beat; });
         }
     }
 
